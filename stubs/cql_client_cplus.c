@@ -1,0 +1,10 @@
+/* Stand-in for the native cql_client_cplus agent and collections buffer, which can't be had:
+   only the members that CQLClient calls. */
+#include <stdlib.h>
+#include <string.h>
+
+/* Constructs the 10424-byte agent: cleared, with no progress handler. */
+void *bit(void *agent) { return memset(agent, 0, 10424); }
+
+/* Registers the progress handler: the agent keeps its pointer at the start. */
+void anj(void *agent, void *handler) { *(void **)agent = handler; }
