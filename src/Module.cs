@@ -26,6 +26,7 @@ internal partial class Module {
         return (CQLClient.cql_progress_managed_unmanaged_bridge_type*)memory;
     }
     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged | System.Runtime.CompilerServices.MethodImplOptions.PreserveSig)]
+    [DllImport("cql_client_cplus")]
     [System.Runtime.CompilerServices.SpecialName]
     [System.Security.SuppressUnmanagedCodeSecurityAttribute]
     public static extern unsafe collections.dd* ConstructBuffer(collections.dd* p0, int p1);

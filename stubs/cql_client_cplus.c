@@ -8,3 +8,13 @@ void *bit(void *agent) { return memset(agent, 0, 10424); }
 
 /* Registers the progress handler: the agent keeps its pointer at the start. */
 void anj(void *agent, void *handler) { *(void **)agent = handler; }
+
+/* The collections buffer: room for capacity 4-byte elements, empty at first. */
+typedef struct { int count, capacity; int *elements; } buffer;
+
+buffer *ConstructBuffer(buffer *b, int capacity) {
+    b->count = 0;
+    b->capacity = capacity;
+    b->elements = malloc(capacity * sizeof(int));
+    return b;
+}

@@ -5,12 +5,12 @@ using System.Reflection.Emit;
 using CQLClient;
 using Xunit;
 
-public class CommandTests {
-    class Recorder : CommandProgressHandler {
-        public List<int> Got = new List<int>();
-        public void OnProgress(int _progress) { Got.Add(_progress); }
-    }
+class Recorder : CommandProgressHandler {
+    public List<int> Got = new List<int>();
+    public void OnProgress(int _progress) { Got.Add(_progress); }
+}
 
+public class CommandTests {
     // Mono's FieldInfo.GetValue misreads pointer fields, so they are loaded with ldfld.
     static IntPtr PointerField(Command command, string name) {
         var method = new DynamicMethod(name, typeof(IntPtr), new[] { typeof(Command) }, typeof(Command), true);
