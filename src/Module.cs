@@ -13,15 +13,15 @@ internal partial class Module {
     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged | System.Runtime.CompilerServices.MethodImplOptions.PreserveSig)]
     [DllImport("cql_client_cplus")]
     [System.Security.SuppressUnmanagedCodeSecurityAttribute]
-    public static extern unsafe cql_client_cplus.cql_client_agent_type* bit(void* p0);
+    public static extern unsafe cql_client_cplus.cql_client_agent_type* ConstructAgent(void* p0);
     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged | System.Runtime.CompilerServices.MethodImplOptions.PreserveSig)]
     [DllImport("cql_client_cplus")]
     [System.Security.SuppressUnmanagedCodeSecurityAttribute]
-    public static extern unsafe void anj(cql_client_cplus.cql_client_agent_type* p0, cql_client_cplus.cql_progress_handler_type* p1);
+    public static extern unsafe void RegisterProgressHandler(cql_client_cplus.cql_client_agent_type* p0, cql_client_cplus.cql_progress_handler_type* p1);
     /// <summary>
     /// Constructs the bridge: its handle root at offset 4 starts with no target.
     /// </summary>
-    public static unsafe CQLClient.cql_progress_managed_unmanaged_bridge_type* alr(void* memory) {
+    public static unsafe CQLClient.cql_progress_managed_unmanaged_bridge_type* ConstructProgressBridge(void* memory) {
         ConstructHandleRoot((dc*)((nint)memory + 4));
         return (CQLClient.cql_progress_managed_unmanaged_bridge_type*)memory;
     }

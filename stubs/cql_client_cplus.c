@@ -4,10 +4,10 @@
 #include <string.h>
 
 /* Constructs the 10424-byte agent: cleared, with no progress handler. */
-void *bit(void *agent) { return memset(agent, 0, 10424); }
+void *ConstructAgent(void *agent) { return memset(agent, 0, 10424); }
 
 /* Registers the progress handler: the agent keeps its pointer at the start. */
-void anj(void *agent, void *handler) { *(void **)agent = handler; }
+void RegisterProgressHandler(void *agent, void *handler) { *(void **)agent = handler; }
 
 /* The collections buffer: room for capacity 4-byte elements, empty at first. */
 typedef struct { int count, capacity; int *elements; } buffer;

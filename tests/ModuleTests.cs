@@ -5,12 +5,12 @@ using Xunit;
 public class ModuleTests {
     [Fact]
     public unsafe void TearingDownABridgeFreesItsHandle() {
-        var bridge = Module.alr(Module.@new(8u));
+        var bridge = Module.ConstructProgressBridge(Module.@new(8u));
         Module.DestroyProgressBridge(bridge);
         Assert.Equal(0, *(int*)((nint)bridge + 4));
         Assert.ThrowsAny<InvalidOperationException>(() => Module.DestroyProgressBridge(bridge));
 
-        var deleted = Module.alr(Module.@new(8u));
+        var deleted = Module.ConstructProgressBridge(Module.@new(8u));
         Assert.Equal((IntPtr)deleted, (IntPtr)Module.DeleteProgressBridge(deleted, 1u));
     }
 

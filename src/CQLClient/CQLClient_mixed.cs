@@ -30,7 +30,7 @@ namespace CQLClient {
             void* agentMemory = Module.@new(10424u);
             try {
                 // A null allocation leaves the agent pointer null rather than throwing here.
-                cql_client_agent = agentMemory != null ? Module.bit(agentMemory) : null;
+                cql_client_agent = agentMemory != null ? Module.ConstructAgent(agentMemory) : null;
             } catch {
                 Module.delete(agentMemory);
                 throw;
@@ -39,14 +39,14 @@ namespace CQLClient {
             // allocate DFC callback bridge
             void* bridgeMemory = Module.@new(8u);
             try {
-                bridge = bridgeMemory != null ? Module.alr(bridgeMemory) : null;
+                bridge = bridgeMemory != null ? Module.ConstructProgressBridge(bridgeMemory) : null;
             } catch {
                 Module.delete(bridgeMemory);
                 throw;
             }
 
             // hook up the callback
-            Module.anj(cql_client_agent, (cql_client_cplus.cql_progress_handler_type*)bridge);
+            Module.RegisterProgressHandler(cql_client_agent, (cql_client_cplus.cql_progress_handler_type*)bridge);
 
             // store a reference to the the server with which we wish to connect
             server = _server;
