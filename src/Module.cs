@@ -22,14 +22,14 @@ internal partial class Module {
     /// Constructs the bridge: its handle root at offset 4 starts with no target.
     /// </summary>
     public static unsafe CQLClient.cql_progress_managed_unmanaged_bridge_type* ConstructProgressBridge(void* memory) {
-        ConstructHandleRoot((dc*)((nint)memory + 4));
+        ConstructHandleRoot((handle_root_type*)((nint)memory + 4));
         return (CQLClient.cql_progress_managed_unmanaged_bridge_type*)memory;
     }
     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged | System.Runtime.CompilerServices.MethodImplOptions.PreserveSig)]
     [DllImport("cql_client_cplus")]
     [System.Runtime.CompilerServices.SpecialName]
     [System.Security.SuppressUnmanagedCodeSecurityAttribute]
-    public static extern unsafe collections.dd* ConstructBuffer(collections.dd* p0, int p1);
+    public static extern unsafe collections.buffer_type* ConstructBuffer(collections.buffer_type* p0, int p1);
     /// <summary>
     /// Runs the bridge destructor, then frees the memory only when bit 0 of flags is set; the
     /// pointer is returned either way.
@@ -63,7 +63,7 @@ internal partial class Module {
         }
     }
     [System.Runtime.CompilerServices.SpecialName]
-    public static unsafe dc* ConstructHandleRoot(dc* root) {
+    public static unsafe handle_root_type* ConstructHandleRoot(handle_root_type* root) {
         // Allocated with a null target so a handler can be assigned later without allocating a new
         // handle.
         GCHandle handle = GCHandle.Alloc((object)null);
@@ -73,7 +73,7 @@ internal partial class Module {
     /// <summary>
     /// The slot must hold a live handle; after this it reads 0 and cannot be resolved again.
     /// </summary>
-    public static unsafe void DestroyHandleRoot(dc* root) {
+    public static unsafe void DestroyHandleRoot(handle_root_type* root) {
         GCHandle handle = GCHandle.FromIntPtr(new IntPtr(*(int*)root));
         handle.Free();
         *(int*)root = 0;
@@ -82,23 +82,23 @@ internal partial class Module {
     /// Replaces the target in place, so native code holding the slot sees the new handler with no
     /// re-registration.
     /// </summary>
-    public static unsafe dc* AssignHandleRoot(dc* root, CQLClient.CommandProgressHandler handler) {
+    public static unsafe handle_root_type* AssignHandleRoot(handle_root_type* root, CQLClient.CommandProgressHandler handler) {
         GCHandle handle = GCHandle.FromIntPtr(new IntPtr(*(int*)root));
         handle.Target = (object)handler;
         return root;
     }
-    public static unsafe CQLClient.CommandProgressHandler GetHandleTarget(dc* root) {
+    public static unsafe CQLClient.CommandProgressHandler GetHandleTarget(handle_root_type* root) {
         GCHandle handle = GCHandle.FromIntPtr(new IntPtr(*(int*)root));
         return (CQLClient.CommandProgressHandler)handle.Target;
     }
-    public static unsafe CQLClient.CommandProgressHandler ConvertHandleRoot(dc* root) {
+    public static unsafe CQLClient.CommandProgressHandler ConvertHandleRoot(handle_root_type* root) {
         GCHandle handle = GCHandle.FromIntPtr(new IntPtr(*(int*)root));
         return (CQLClient.CommandProgressHandler)handle.Target;
     }
     [System.Runtime.CompilerServices.SpecialName]
     public static unsafe collections.name_builder_type* ConstructNameBuilder(collections.name_builder_type* builder) {
         // Reserves a 65536-element buffer up front for the name builder.
-        ConstructBuffer((collections.dd*)builder, 65536);
+        ConstructBuffer((collections.buffer_type*)builder, 65536);
         return builder;
     }
     /// <summary>

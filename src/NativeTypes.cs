@@ -20,11 +20,11 @@ namespace cql_client_cplus {
 
 namespace collections {
     [StructLayout(LayoutKind.Sequential, Size = 16), NativeCppClass]
-    internal struct dd { }
+    internal struct buffer_type { }
 
     [StructLayout(LayoutKind.Sequential, Size = 16), NativeCppClass]
     internal struct name_builder_type { }
 }
 
 [StructLayout(LayoutKind.Sequential, Size = 4), NativeCppClass]
-internal struct dc { }
+internal struct handle_root_type { }

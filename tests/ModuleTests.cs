@@ -16,7 +16,7 @@ public class ModuleTests {
 
     [Fact]
     public unsafe void AHandleRootHoldsItsHandlerUntilDestroyed() {
-        dc root;
+        handle_root_type root;
         Module.ConstructHandleRoot(&root);
         Assert.Null(Module.GetHandleTarget(&root));
         var handler = new Recorder();
