@@ -37,9 +37,9 @@ internal partial class Module {
     public static unsafe void* DeleteProgressBridge(CQLClient.cql_progress_managed_unmanaged_bridge_type* bridge, uint flags) {
         DestroyProgressBridge(bridge);
         if ((flags & 1u) != 0u) {
-            delete((void*)bridge);
+            delete(bridge);
         }
-        return (void*)bridge;
+        return bridge;
     }
     /// <summary>
     /// The managed handler's GCHandle is kept as a 32-bit value at byte offset 4 of the bridge.
@@ -58,15 +58,14 @@ internal partial class Module {
     public static unsafe void NotifyProgress(CQLClient.cql_progress_managed_unmanaged_bridge_type* bridge, int _percentage) {
         GCHandle handle = GCHandle.FromIntPtr(new IntPtr(*(int*)((nint)bridge + 4)));
         if (handle.Target != null) {
-            GCHandle target = GCHandle.FromIntPtr(new IntPtr(*(int*)((nint)bridge + 4)));
-            ((CQLClient.CommandProgressHandler)target.Target).OnProgress(_percentage);
+            ((CQLClient.CommandProgressHandler)handle.Target).OnProgress(_percentage);
         }
     }
     [System.Runtime.CompilerServices.SpecialName]
     public static unsafe handle_root_type* ConstructHandleRoot(handle_root_type* root) {
         // Allocated with a null target so a handler can be assigned later without allocating a new
         // handle.
-        GCHandle handle = GCHandle.Alloc((object)null);
+        GCHandle handle = GCHandle.Alloc(null);
         *(int*)root = GCHandle.ToIntPtr(handle).ToInt32();
         return root;
     }
@@ -84,7 +83,7 @@ internal partial class Module {
     /// </summary>
     public static unsafe handle_root_type* AssignHandleRoot(handle_root_type* root, CQLClient.CommandProgressHandler handler) {
         GCHandle handle = GCHandle.FromIntPtr(new IntPtr(*(int*)root));
-        handle.Target = (object)handler;
+        handle.Target = handler;
         return root;
     }
     public static unsafe CQLClient.CommandProgressHandler GetHandleTarget(handle_root_type* root) {
